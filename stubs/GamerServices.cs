@@ -5,14 +5,13 @@
 // focus button a moment after it is shown.
 
 using System;
-using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
-using System.IO.Compression;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Microsoft.Xna.Framework.Graphics;
+using RenveBex.Torque.XNA;
 
 namespace Microsoft.Xna.Framework.GamerServices
 {
@@ -158,63 +157,21 @@ namespace Microsoft.Xna.Framework.GamerServices
 
     public class GamerProfile
     {
-        /// <summary>
-        /// A local profile has no picture of its own: every profile gets a blank (fully
-        /// transparent) 64x64 PNG.
-        /// </summary>
-        private static readonly byte[] _blankPicture = MakeBlankPng(64, 64);
-
         internal GamerProfile()
         {
         }
 
+        /// <summary>
+        /// A local profile has no picture of its own: it gets a blank (fully transparent) 64x64
+        /// PNG. Called on the game's thread, since the picture is made on its graphics device.
+        /// </summary>
         public Stream GetGamerPicture()
         {
-            return new MemoryStream(_blankPicture, false);
-        }
-
-        private static byte[] MakeBlankPng(int width, int height)
-        {
-            MemoryStream png = new MemoryStream();
-            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-
-            byte[] header = new byte[13];
-            BinaryPrimitives.WriteInt32BigEndian(header, width);
-            BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(4), height);
-            header[8] = 8;  // bits per channel
-            header[9] = 6;  // RGBA; compression, filter and interlace stay 0
-            WriteChunk(png, "IHDR", header);
-
-            // Each row is a filter byte (0, none) followed by its zeroed pixels.
-            MemoryStream pixels = new MemoryStream();
-            using (ZLibStream zlib = new ZLibStream(pixels, CompressionLevel.Optimal, true))
-                zlib.Write(new byte[(width * 4 + 1) * height]);
-            WriteChunk(png, "IDAT", pixels.ToArray());
-
-            WriteChunk(png, "IEND", new byte[0]);
-            return png.ToArray();
-        }
-
-        private static void WriteChunk(Stream png, string type, byte[] data)
-        {
-            byte[] chunk = new byte[data.Length + 12];
-            BinaryPrimitives.WriteInt32BigEndian(chunk, data.Length);
-            Encoding.ASCII.GetBytes(type, 0, 4, chunk, 4);
-            data.CopyTo(chunk, 8);
-            BinaryPrimitives.WriteUInt32BigEndian(chunk.AsSpan(data.Length + 8), Crc32(chunk, 4, data.Length + 4));
-            png.Write(chunk, 0, chunk.Length);
-        }
-
-        private static uint Crc32(byte[] bytes, int start, int count)
-        {
-            uint crc = 0xFFFFFFFF;
-            for (int i = start; i < start + count; i++)
-            {
-                crc ^= bytes[i];
-                for (int bit = 0; bit < 8; bit++)
-                    crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
-            }
-            return ~crc;
+            MemoryStream picture = new MemoryStream();
+            using (Texture2D blank = new Texture2D(TorqueEngineComponent.Instance.Game.GraphicsDevice, 64, 64))
+                blank.SaveAsPng(picture, 64, 64);
+            picture.Position = 0;
+            return picture;
         }
     }
 

@@ -189,7 +189,7 @@ namespace SwordFish.GUI
 
             // N
             sceneObject = GetNextNorth();
-            if ( sceneObject != null &&input.IsPressedWithDelayRepeat(Input.Action.UP, true) )
+            if ( sceneObject != null &&input.IsPressedWithDelayRepeat((int)SFGUI.EnumLogicalButton.Up, true) )
             {
                 this.GUIComponent.GUI.SetFocus(sceneObject);
                 // True marks the input as handled here.
@@ -197,21 +197,21 @@ namespace SwordFish.GUI
             }
             // S
             sceneObject = GetNextSouth();
-            if (sceneObject != null && input.IsPressedWithDelayRepeat(Input.Action.DOWN, true))
+            if (sceneObject != null && input.IsPressedWithDelayRepeat((int)SFGUI.EnumLogicalButton.Down, true))
             {
                 this.GUIComponent.GUI.SetFocus(sceneObject);
                 return true;
             }
             // E
             sceneObject = GetNextEast();
-            if (sceneObject != null && input.IsPressedWithDelayRepeat(Input.Action.RIGHT, true))
+            if (sceneObject != null && input.IsPressedWithDelayRepeat((int)SFGUI.EnumLogicalButton.Right, true))
             {
                 this.GUIComponent.GUI.SetFocus(sceneObject);
                 return true;
             }
             // W
             sceneObject = GetNextWest();
-            if (sceneObject != null && input.IsPressedWithDelayRepeat(Input.Action.LEFT, true))
+            if (sceneObject != null && input.IsPressedWithDelayRepeat((int)SFGUI.EnumLogicalButton.Left, true))
             {
                 this.GUIComponent.GUI.SetFocus(sceneObject);
                 return true;

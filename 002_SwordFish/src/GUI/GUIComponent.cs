@@ -41,6 +41,14 @@ namespace SwordFish.GUI
             Enabled,
             GUIActivation,
             Clickable,
+            Dragable,
+            Draggable,
+            Popup,
+            Resizeable,
+            Textbox,
+            Theme,
+            Tooltip,
+            Updater,
         }
         public enum EnumMouseInterface
         {
@@ -52,7 +60,9 @@ namespace SwordFish.GUI
         }
         public enum EnumExtraInterface
         {
-            PrimaryAction
+            PrimaryAction,
+            SecondaryAction,
+            Enable,
         }
 
         /// <summary>
@@ -162,7 +172,7 @@ namespace SwordFish.GUI
             }
             // Space acts as a keyboard click only when no input handler consumed the input and at
             // least one clickable handler reports it handled the click.
-            if(input.WasPressed(EKeys.Space) == true && OnClicked())
+            if(input.WasPressed((int)SFGUI.EnumLogicalButton.StartButton) == true && OnClicked())
             {
                 return true;
             }

@@ -286,8 +286,8 @@ namespace SwordFish.GUI
         /// </summary>
         private void OnMaterialUpdated()
         {
-            if (FocusedMaterial.WidthMode == ImageTextMaterial.TextDimensionMode.text ||
-                FocusedMaterial.HeightMode == ImageTextMaterial.TextDimensionMode.text)
+            if (FocusedMaterial.WidthMode == TextRenderer.EnumWidthMode.AutoResize ||
+                FocusedMaterial.HeightMode == TextRenderer.EnumHeightMode.AutoResize)
             {
                 Texture2D tex = FocusedMaterial.Texture.Instance as Texture2D;
                 _sprite.Size = CameraAndScreenDimensions.TextureToScene(new Vector2((float)tex.Width, (float)tex.Height));

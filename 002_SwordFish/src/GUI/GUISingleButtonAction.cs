@@ -2,7 +2,7 @@ using System;
 using RenveBex.Torque.Core;
 using RenveBex.Torque.SceneGraph;
 using RenveBex.Torque.T2D;
-using SFGUI;
+using static SwordFish.GUI.SFGUI;
 using SwordFish.GameUtil;
 
 namespace SwordFish.GUI

@@ -113,25 +113,4 @@ namespace SwordFish.GameState {
 
         #endregion
     }
-
-    /// <summary>
-    /// Class that stores information on the transition of a camera in a transition.
-    /// This is purely used as a helper class to transitions that involve camera movements.
-    /// </summary>
-    public class CameraSlideTransitionInfo {
-        /// <summary>
-        /// The camera affected by this transition.
-        /// </summary>
-        public T2DSceneCamera Camera;
-
-        /// <summary>
-        /// The start position of the camera, in world coordinates.
-        /// </summary>
-        public Vector2 StartPos;
-
-        /// <summary>
-        /// The target position of the camera, in world coordinates.
-        /// </summary>
-        public Vector2 TargetPos;
-    }
 }

@@ -181,7 +181,7 @@ namespace SwordFish.GameUtil
         protected virtual void SignInGamer()
         {
             // Runs as an async task so it can yield across frames while the Guide is showing.
-            SwordFishGame.AsyncTasks.AddTask(AsyncTask_SignInGamer(), null, null);
+            SwordFishGame.AsyncTasks.AddTask(AsyncTask_SignInGamer(), null, null, true);
         }
 
 
@@ -198,7 +198,7 @@ namespace SwordFish.GameUtil
                 // returns.
                 if (!g.IsConnected)
                 {
-                    SwordFishGame.AsyncTasks.AddTask(AsyncTask_WaitForGamepadReconnect(), null, null);
+                    SwordFishGame.AsyncTasks.AddTask(AsyncTask_WaitForGamepadReconnect(), null, null, true);
                 }
             }
             base.ProcessUpdate(gameTime);
@@ -369,15 +369,15 @@ namespace SwordFish.GameUtil
         {
             // Message fields are read when the action runs, so changes take effect on the next
             // prompt.
-            SwordFishGame.AsyncTasks.AddTask(AsyncTask_DoActionWarn(MsgTitle_Warning, MsgContent_Warning), null, null);
+            SwordFishGame.AsyncTasks.AddTask(AsyncTask_DoActionWarn(MsgTitle_Warning, MsgContent_Warning), null, null, true);
         }
         protected virtual void DoActionPrompt()
         {
-            SwordFishGame.AsyncTasks.AddTask(AsyncTask_DoActionPrompt(MsgTitle_Prompt, MsgContent_Prompt), null, null);
+            SwordFishGame.AsyncTasks.AddTask(AsyncTask_DoActionPrompt(MsgTitle_Prompt, MsgContent_Prompt), null, null, true);
         }
         protected virtual void DoActionForce()
         {
-            SwordFishGame.AsyncTasks.AddTask(AsyncTask_DoActionForce(MsgTitle_Force, MsgContent_Force), null, null);
+            SwordFishGame.AsyncTasks.AddTask(AsyncTask_DoActionForce(MsgTitle_Force, MsgContent_Force), null, null, true);
         }
         /// <summary>
         /// Offers only "Continue", after which play goes on without a gamer.
