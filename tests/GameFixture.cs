@@ -18,6 +18,8 @@ namespace SwordFish.Tests
     {
         private readonly ConcurrentQueue<Action> _actions = new ConcurrentQueue<Action>();
         private int _framesToRun;
+        private bool _awaitingDraw;
+        private bool _updated;
 
         public TestGame()
         {
@@ -36,22 +38,32 @@ namespace SwordFish.Tests
             set { Volatile.Write(ref _framesToRun, value); }
         }
 
+        /// <summary>
+        /// When late, MonoGame runs several updates before one draw; here each asked-for frame is
+        /// exactly one update followed by one draw.
+        /// </summary>
         protected override void Update(GameTime gameTime)
         {
             Action action;
             while (_actions.TryDequeue(out action))
                 action();
+            if (_awaitingDraw)
+                return;
             if (FramesToRun == 0)
             {
                 SuppressDraw();
                 return;
             }
             base.Update(gameTime);
+            _awaitingDraw = true;
         }
 
         protected override void Draw(GameTime gameTime)
         {
+            if (!_awaitingDraw)
+                return;
             base.Draw(gameTime);
+            _awaitingDraw = false;
             FramesToRun--;
         }
     }
