@@ -60,9 +60,17 @@ namespace RenveBex.Torque.Materials
         /// </summary>
         public string TextureFilename { get; set; }
 
+        /// <summary>
+        /// Loads TextureFilename on first use too: components read the textures of scene-file
+        /// materials without preloading them (SkinnedBoxComponent, ImageTextComponent).
+        /// </summary>
         public Resource<Texture> Texture
         {
-            get { return new Resource<Texture>(_texture); }
+            get
+            {
+                Preload();
+                return new Resource<Texture>(_texture);
+            }
         }
 
         protected void SetTexture(Texture texture)

@@ -19,7 +19,11 @@ namespace SwordFish.Tests
         private readonly ConcurrentQueue<Action> _actions = new ConcurrentQueue<Action>();
         private int _framesToRun;
         private bool _awaitingDraw;
-        private bool _updated;
+
+        /// <summary>
+        /// How many times the library reported that the primary gamer signed out.
+        /// </summary>
+        public int PrimaryGamerSignOuts;
 
         public TestGame()
         {
@@ -56,6 +60,12 @@ namespace SwordFish.Tests
             }
             base.Update(gameTime);
             _awaitingDraw = true;
+        }
+
+        public override void OnPrimaryGamerSignedOut()
+        {
+            base.OnPrimaryGamerSignedOut();
+            PrimaryGamerSignOuts++;
         }
 
         protected override void Draw(GameTime gameTime)

@@ -83,8 +83,8 @@ namespace SwordFish.GameState
         }
 
         /// <summary>
-        /// The result string is set before EndDialog. A second Cancel or Okay therefore overwrites
-        /// Result without firing the callback again.
+        /// The result string is set before EndDialog; once the dialog has completed, a second Cancel
+        /// or Okay neither changes Result nor fires the callback again.
         /// </summary>
         public virtual void Cancel() {
             _result.SetResult(RESULT_CANCELLED);
@@ -172,7 +172,8 @@ namespace SwordFish.GameState
         }
 
         public void SetResult(string result) {
-            _result = result;
+            if (!_isCompleted)
+                _result = result;
         }
     }
 }

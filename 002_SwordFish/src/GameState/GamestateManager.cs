@@ -537,9 +537,7 @@ namespace SwordFish.GameState
     {
       base.ProcessUpdate(gameTime);
 
-      // Uses only the Milliseconds component, so a frame of 1.2 s yields 0.2 s. A 16 ms frame
-      // gives 0.016.
-      float dt = gameTime.ElapsedGameTime.Milliseconds * 0.001f;
+      float dt = (float)gameTime.ElapsedGameTime.TotalMilliseconds * 0.001f;
 
       // Tick all the active transitions
       for (int i = 0; i < _activeTransitions.Count; i++)

@@ -31,7 +31,7 @@ public class Transitioner
 	protected Gamestate _gamestateOn = null;
 	protected Gamestate[] _gamestatesOff = null;
 	protected GamestateParams _param = null;
-	protected float[] _delays = null;
+	protected List<float> _delays = null;
 	protected float _elapsedTime = 0.0f;
 	
 	/// <summary>
@@ -71,8 +71,7 @@ public class Transitioner
 		// Delays are measured from the first Tick, not from Setup.
 		_elapsedTime += dt;
 
-		// _delays[i] is matched against the i-th pending transition, so the index pairing holds
-		// only while nothing has left the pending list yet.
+		// _delays[i] is the delay of the i-th pending transition; both lose an entry together.
 		if (_pendingTransitions.Count != 0) {
 			for (int i = 0; i < _pendingTransitions.Count; i++) {
 				if (_elapsedTime >= _delays[i]) {
@@ -104,6 +103,7 @@ public class Transitioner
 		// frame.
 		_activeTransitions.Add(t);
 		_pendingTransitions.Remove(t);
+		_delays.RemoveAt(pendingTransitionIndex);
 		t.OnStarted();
 	}
 
@@ -136,6 +136,7 @@ public class Transitioner
 			transition.OnCancelled();
 			transition.Teardown();
 			_cancelledTransitions.Add(transition);
+			_delays.RemoveAt(_pendingTransitions.IndexOf(transition));
 			_pendingTransitions.Remove(transition);
 			return true;
 		}
@@ -156,7 +157,10 @@ public class Transitioner
 
 	protected virtual void InitializeTransitionDelays(TransitionInfo transInfo)
 	{
-		_delays = transInfo.Delays;
+		// Transitions without a delay of their own take the last one given.
+		_delays = new List<float>(transInfo.Delays);
+		while (_delays.Count < _pendingTransitions.Count)
+			_delays.Add(_delays[_delays.Count - 1]);
 	}
 
 	protected virtual void InitializeTransitions(TransitionData[] transData)

@@ -120,8 +120,8 @@ namespace SwordFish.GameState
     }
 
     /// <summary>
-    /// Names one on-transition and several off-transitions. Delays is expected to line up index by
-    /// index with TransitionsOff.
+    /// Names one on-transition and several off-transitions. Delays holds the delay of the
+    /// on-transition, then of each off-transition.
     /// </summary>
     public class TransitionInfo
     {

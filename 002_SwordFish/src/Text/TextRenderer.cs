@@ -255,7 +255,7 @@ namespace SwordFish.Text
          SwordFishGame.SpriteBatch.Begin();
          // The rectangle is (x offset, y offset, drawn width, drawn height). A negative offset or
          // a size larger than the target simply clips.
-         SwordFishGame.SpriteBatch.Draw(texture, new Rectangle((int)leftRight.X, (int)topBottom.X, (int)leftRight.Y, (int)topBottom.Y), Colour);
+         SwordFishGame.SpriteBatch.Draw(texture, new Rectangle((int)leftRight.X, (int)topBottom.X, (int)leftRight.Y, (int)topBottom.Y), Color.White);
          SwordFishGame.SpriteBatch.End();
 
          TorqueEngineComponent.Instance.Game.GraphicsDevice.SetRenderTarget(null);
@@ -410,7 +410,7 @@ namespace SwordFish.Text
                // a piece height of 16, the piece is drawn 2 pixels lower.
                float adjustedYPos = yPos + (line.Height - lrt.Height) * 0.5f;
 
-               SwordFishGame.SpriteBatch.Draw(lrt.Texture, new Vector2(xPos, adjustedYPos), lrt.Region, Colour);
+               SwordFishGame.SpriteBatch.Draw(lrt.Texture, new Vector2(xPos, adjustedYPos), lrt.Region, Color.White);
                xPos += lrt.Width;
 
                LRTPool.Instance.ReleaseLRT(lrt);
