@@ -35,9 +35,7 @@ namespace SwordFish.GUI
             int i = 0;
             while (i < guis.Count)
             {
-                // Milliseconds holds only the sub-second part of the elapsed time, so a frame over
-                // one second reports less than its real length.
-                guis[i].Tick((gameTime.ElapsedGameTime.Milliseconds) * 0.001f);
+                guis[i].Tick((float)gameTime.ElapsedGameTime.TotalSeconds);
                 i++;
             }
 
@@ -194,7 +192,7 @@ namespace SwordFish.GUI
 
         public void SetFocus(GUIComponent guiComponent)
         {
-            GetGUI(guiComponent.GUIName).SetFocus(guiComponent);
+            GetGUI(guiComponent == null ? null : guiComponent.GUIName).SetFocus(guiComponent);
         }
 
         public void UnsetFocus(GUIComponent guiComponent)
@@ -206,8 +204,7 @@ namespace SwordFish.GUI
         {
             if (sceneObject == null)
             {
-                // A null object clears focus by passing a null component on. GetGUI then has to
-                // handle a null name.
+                // A null object clears focus of the first GUI by passing a null component on.
                 SetFocus((GUIComponent)null);
                 return;
             }
