@@ -1,6 +1,4 @@
 using System;
-using System.Diagnostics;
-using System.Threading;
 using Microsoft.Xna.Framework.Input;
 using RenveBex.Torque.Core;
 using RenveBex.Torque.T2D;
@@ -24,36 +22,6 @@ namespace SwordFish.Tests
 
         public DialogTests(GameFixture fixture) : base(fixture)
         {
-        }
-
-        private static void Xdotool(string arguments)
-        {
-            using (Process process = Process.Start(new ProcessStartInfo("xdotool", arguments) { RedirectStandardOutput = true, RedirectStandardError = true }))
-            {
-                string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                Assert.True(process.ExitCode == 0, arguments + ": " + output);
-            }
-        }
-
-        /// <summary>
-        /// Holds a real key on the game's window for two frames, then lets it go for one.
-        /// </summary>
-        private void Press(string xKey, Keys key)
-        {
-            Xdotool("search --sync --pid " + Environment.ProcessId + " \"\" windowfocus --sync");
-            Xdotool("keydown " + xKey);
-            WaitForKey(key, true);
-            _fixture.Frames(2);
-            Xdotool("keyup " + xKey);
-            WaitForKey(key, false);
-            _fixture.Frames(1);
-        }
-
-        private void WaitForKey(Keys key, bool down)
-        {
-            for (int i = 0; i < 200 && _fixture.Run(() => Keyboard.GetState().IsKeyDown(key)) != down; i++)
-                Thread.Sleep(10);
         }
 
         private AsyncDialogResult Show(GamestateDialog dialog)
@@ -80,14 +48,14 @@ namespace SwordFish.Tests
         {
             AsyncDialogResult result = Show(new GamestateDialogSimpleTwoButton());
             Assert.False(result.IsCompleted);
-            Press("Return", Keys.Enter);
+            RealInput.Press(_fixture, 2, Keys.Enter);
             Assert.True(result.IsCompleted);
             Assert.Equal("yes", result.Result);
             Assert.Equal(1, _calls);
             Assert.Same(result, _seen);
             Assert.Equal("token", result.AsyncState);
 
-            Press("Escape", Keys.Escape);
+            RealInput.Press(_fixture, 2, Keys.Escape);
             Assert.Equal("yes", result.Result);
             Assert.Equal(1, _calls);
 
@@ -98,14 +66,14 @@ namespace SwordFish.Tests
         }
 
         [Theory]
-        [InlineData(true, "Right", Keys.Right, "no")]
-        [InlineData(true, "Escape", Keys.Escape, "cancelled")]
-        [InlineData(false, "Return", Keys.Enter, "okay")]
-        [InlineData(false, "Escape", Keys.Escape, "cancelled")]
-        public void EachButtonGivesItsResult(bool twoButtons, string xKey, Keys key, string expected)
+        [InlineData(true, Keys.Right, "no")]
+        [InlineData(true, Keys.Escape, "cancelled")]
+        [InlineData(false, Keys.Enter, "okay")]
+        [InlineData(false, Keys.Escape, "cancelled")]
+        public void EachButtonGivesItsResult(bool twoButtons, Keys key, string expected)
         {
             AsyncDialogResult result = Show(twoButtons ? new GamestateDialogSimpleTwoButton() : new GamestateDialogSimpleNotification());
-            Press(xKey, key);
+            RealInput.Press(_fixture, 2, key);
             Assert.Equal(expected, result.Result);
             Assert.Equal(1, _calls);
         }

@@ -1,9 +1,9 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
 using RenveBex.Torque.Core;
 using RenveBex.Torque.T2D;
 using SwordFish.GameUtil;
@@ -89,19 +89,6 @@ namespace SwordFish.Tests
             _fixture = fixture;
         }
 
-        private static string Xdotool(string arguments)
-        {
-            ProcessStartInfo start = new ProcessStartInfo("xdotool", arguments);
-            start.RedirectStandardOutput = true;
-            using (Process process = Process.Start(start))
-            {
-                string output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                Assert.Equal(0, process.ExitCode);
-                return output;
-            }
-        }
-
         [Fact]
         public void EnterOnTheDetectorSignsInThePrimaryGamerThenStarts()
         {
@@ -123,16 +110,15 @@ namespace SwordFish.Tests
                         started = index;
                     };
                 });
-                string window = Xdotool("search --sync --pid " + Environment.ProcessId).Split('\n')[0];
                 try
                 {
-                    Xdotool("windowfocus --sync " + window + " keydown Return");
+                    RealInput.Key(_fixture, Keys.Enter, true);
                     session.FramesUntil(() => starts > 0);
                     _fixture.Frames(3);
                 }
                 finally
                 {
-                    Xdotool("keyup Return");
+                    RealInput.Key(_fixture, Keys.Enter, false);
                     _fixture.Run(() => _fixture.Game.SceneLoader.Unload(file));
                     File.Delete(file);
                 }
