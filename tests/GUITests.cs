@@ -240,6 +240,30 @@ namespace SwordFish.Tests
         }
 
         [Fact]
+        public void NonFocusableOrDisabledTargetIsRefusedFocusWhileNullStillClearsIt()
+        {
+            using (GuiState state = new GuiState(_fixture,
+                GuiState.Sprite("t2A", "<IsDefaultFocus>1</IsDefaultFocus>", "<GUI4WayNav><South>t2B</South></GUI4WayNav>")
+                + GuiState.Sprite("t2B", "<Focusable>0</Focusable>") + GuiState.Sprite("t2C", "<Enabled>0</Enabled>")))
+            {
+                RealInput.Press(_fixture, 1, Keys.Down);
+                _fixture.Frames(1);
+                string focused = _fixture.Run(() =>
+                {
+                    state.GUI.SetFocus(state["t2C"]);
+                    return state.GUI.FocusedComponent.SceneObject.Name;
+                });
+                _fixture.Frames(1);
+                Assert.Equal("t2A", focused);
+                Assert.Null(_fixture.Run(() =>
+                {
+                    state.GUI.SetFocus((GUIComponent)null);
+                    return state.GUI.FocusedComponent;
+                }));
+            }
+        }
+
+        [Fact]
         public void DeletedFocusedComponentLosesFocusAndInput()
         {
             List<string> log = new List<string>();

@@ -411,14 +411,14 @@ namespace SwordFish.GUI
 
 		public virtual void SetFocus(GUIComponent guiComponent)
 		{
-			// A focused component that is not focusable or not enabled keeps focus: nothing can
-			// take it away through SetFocus, including a null request.
-			if (_focusedComponent != null)
+			// A component that is not focusable or not enabled cannot take focus; a null request
+			// still clears it.
+			if (guiComponent != null)
 			{
-				if (!_focusedComponent.Focusable)
+				if (!guiComponent.Focusable)
 					return;
 
-				if (_focusedComponent != null && !_focusedComponent.Enabled)
+				if (guiComponent != null && !guiComponent.Enabled)
 					return;
 			}
 
