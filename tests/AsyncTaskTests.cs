@@ -189,7 +189,40 @@ namespace SwordFish.Tests
         }
 
         [Fact]
-        public void KillingAllOfAPausedListAndRemovingAListDisposeTheirTasks()
+        public void KillFirstPassesOverKilledTasksEachCallbackRunsOnceAndUnnamedTasksDoNotBreakMatching()
+        {
+            Probe unnamed = new Probe(), first = new Probe(), second = new Probe();
+            List<string> called = new List<string>();
+            _fixture.Run(() =>
+            {
+                Tasks.NewTaskList(List, false);
+                Tasks.AddTask(unnamed.Run(100), null, List, r => called.Add("unnamed"), null, false);
+                Tasks.AddTask(first.Run(100), "enemy.1", List, r => called.Add("enemy.1"), null, false);
+                Tasks.ExplicitUpdate(List);
+                Tasks.AddTask(second.Run(100), "enemy.2", List, r => called.Add("enemy.2"), null, false);
+            });
+            try
+            {
+                _fixture.Run(() =>
+                {
+                    Assert.True(Tasks.KillFirstMatchingTask(StringPatternMatchers.StartsWith, "enemy.", List));
+                    Assert.True(Tasks.KillFirstMatchingTask(StringPatternMatchers.StartsWith, "enemy.", List));
+                    Assert.False(Tasks.KillFirstMatchingTask(StringPatternMatchers.StartsWith, "enemy.", List));
+                    Tasks.KillAllMatchingTasks(StringPatternMatchers.Contains, "enemy", List);
+                    Tasks.ExplicitUpdate(List);
+                    Assert.Equal(new[] { "enemy.1", "enemy.2" }, called);
+                    Assert.Equal(new[] { 2, 1, 0 }, new[] { unnamed.Steps, first.Steps, second.Steps });
+                    Assert.False(Tasks.HasMatchingTask(StringPatternMatchers.Regex, ".", List));
+                });
+            }
+            finally
+            {
+                RemoveLists();
+            }
+        }
+
+        [Fact]
+        public void KillingAllOfAPausedListLeavesItPausedAndRemovingAListDisposesItsTasks()
         {
             Probe first = new Probe(), second = new Probe();
             _fixture.Run(() =>
@@ -203,6 +236,11 @@ namespace SwordFish.Tests
                 Assert.False(Tasks.HasTasks(List));
 
                 Tasks.AddTask(second.Run(100), "second", List, true);
+            });
+            _fixture.Frames(2);
+            _fixture.Run(() =>
+            {
+                Assert.Equal(1, second.Steps);
                 Assert.True(Tasks.RemoveTaskList(List));
                 Assert.True(second.Disposed);
                 Assert.False(Tasks.RemoveTaskList(List));

@@ -78,7 +78,7 @@ namespace SwordFish.GameUtil
 			{
 				foreach (AsyncTaskInfo ti in _tasks)
 				{
-					if (matcher(ti.Name, pattern))
+					if (!ti.MarkForDisposal && matcher(ti.Name, pattern))
 					{
 						// Killing only flags the task and fires its completion callback; Dispose
 						// and removal happen at the next unpaused Update of this list.
@@ -89,7 +89,7 @@ namespace SwordFish.GameUtil
 
 				foreach (AsyncTaskInfo ti in _pendingTasks)
 				{
-					if (matcher(ti.Name, pattern))
+					if (!ti.MarkForDisposal && matcher(ti.Name, pattern))
 					{
 						ti.MarkForDisposal = true;
 						return true;
@@ -138,10 +138,11 @@ namespace SwordFish.GameUtil
 
 				if (disposeTasksImediately)
 				{
-					// Clears the pause so the flagged tasks are really disposed; the list stays
-					// unpaused afterwards.
+					// Clears the pause so the flagged tasks are really disposed, then restores it.
+					bool paused = _paused;
 					_paused = false;
 					Update();
+					_paused = paused;
 				}
 			}
 
@@ -302,8 +303,7 @@ namespace SwordFish.GameUtil
 			if (!_taskLists.ContainsKey(listName))
 				return false;
 
-			// Tasks are disposed before the list is dropped so none is left undisposed; this also
-			// clears the list's pause.
+			// Tasks are disposed before the list is dropped so none is left undisposed.
 			KillAllTasks(listName, true);
 			_taskLists.Remove(listName);
 
@@ -478,15 +478,15 @@ namespace SwordFish.GameUtil
 			public AsyncTaskInfo(IEnumerator<AsyncTaskStatus> task, string name, AsyncCallback callback, object userObject)
 			{
 				Task = task;
-				Name = name;
+				Name = name ?? "";
 				TaskResult = new AsyncTaskResult(userObject);
 				_markForDisposal = false;
 				_asyncCallBack = callback;
 			}
 
 			/// <summary>
-			/// Setting true completes the result and runs the callback on every such assignment, so
-			/// a task killed twice sees its callback twice.
+			/// Setting true completes the result and runs the callback once, when the flag goes
+			/// from false to true.
 			/// </summary>
 			public bool MarkForDisposal
 			{
@@ -496,8 +496,9 @@ namespace SwordFish.GameUtil
 				}
 				set
 				{
+					bool wasMarked = _markForDisposal;
 					_markForDisposal = value;
-					if (_markForDisposal)
+					if (_markForDisposal && !wasMarked)
 					{
 						TaskResult.MarkAsCompleted();
 						// Invoke a callback is there is one
