@@ -275,6 +275,27 @@ namespace SwordFish.Tests
             Assert.Equal(255, brightest.A);
         }
 
+        [Theory]
+        [InlineData(0, "")]
+        [InlineData(1, "   ")]
+        public void EmptyTextAndWrappedBlankTextRenderAnEmptyTexture(int wrap, string text)
+        {
+            string settings = "<FontHeight>20</FontHeight><Wrap>" + wrap + "</Wrap><WidthMode>NoResize</WidthMode>";
+            ShownScene scene = _fixture.Run(() => new ShownScene(Label("40 20", "Hi", settings)));
+            try
+            {
+                _fixture.Run(() => scene.Sprite("Label").Components.FindComponent<TextComponent>().TextValue = text);
+                _fixture.Frames(1);
+                Color[] pixels = _fixture.Run(() => ShownScene.Pixels(scene.Texture("Label")));
+                Assert.NotEmpty(pixels);
+                Assert.All(pixels, c => Assert.Equal(0, c.A));
+            }
+            finally
+            {
+                _fixture.Run(scene.Dispose);
+            }
+        }
+
         [Fact]
         public void ImageTextDrawsTheTextOverTheSpriteImageLoweredByTheOffset()
         {

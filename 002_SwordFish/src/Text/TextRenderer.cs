@@ -390,6 +390,13 @@ namespace SwordFish.Text
          if (totalHeight > GFXDevice.Instance.CurrentVideoMode.BackbufferHeight)
             totalHeight = GFXDevice.Instance.CurrentVideoMode.BackbufferHeight;
 
+         // Kept at least 1 pixel each way, as in GetTextSize, for wrapped text with no words.
+         if (largestWidth < 1)
+            largestWidth = 1;
+
+         if (totalHeight < 1)
+            totalHeight = 1;
+
          RenderTarget2D cobTexture = new RenderTarget2D(SwordFishGame.Instance.GraphicsDevice, (int)largestWidth, (int)totalHeight, false, SurfaceFormat, DepthFormat.None);
 
          TorqueEngineComponent.Instance.Game.GraphicsDevice.SetRenderTarget(cobTexture);
@@ -568,7 +575,7 @@ namespace SwordFish.Text
       {
          Vector2 size = _spriteFont.MeasureString(text);
 
-         float scale = FontHeight / size.Y;
+         float scale = size.Y > 0 ? FontHeight / size.Y : 1;
 
          float width = size.X * scale;
          float height = size.Y * scale;
