@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using RenveBex.Torque.T2D;
@@ -72,6 +73,38 @@ namespace SwordFish.Tests
             _fixture.Frames(20);
             Assert.Equal(Vector2.Zero, camera.Position);
             Assert.Equal(new[] { "A" }, _manager.Stack);
+        }
+
+        /// <summary>
+        /// Logs the dt and progression of each step of its gamestate's incoming transition.
+        /// </summary>
+        private class StepLog : GamestateComponent
+        {
+            public readonly List<KeyValuePair<float, float>> Steps = new List<KeyValuePair<float, float>>();
+
+            public override void OnGamestateTransitioningOn(float dt, float progression)
+            {
+                Steps.Add(new KeyValuePair<float, float>(dt, progression));
+            }
+        }
+
+        [Fact]
+        public void EveryTransitionStepUpToTheLastGetsTheFramesDt()
+        {
+            RecordingState a = State("A");
+            StepLog log = new StepLog();
+            _fixture.Run(() =>
+            {
+                a.AddComponent(log);
+                a.RegisterSupportedTransition("In", new TransOn_SlideLeft_Data(0.1f));
+                _manager.RegisterTransitionInfo("A", new string[0], new TransitionInfo("In", new string[0], new[] { 0f }));
+                _manager.Load("A", null);
+            });
+            _fixture.Frames(12);
+            Assert.Equal(new[] { "A" }, _manager.Stack);
+            Assert.True(log.Steps.Count >= 6);
+            Assert.Equal(1f, log.Steps.Last().Value);
+            Assert.All(log.Steps, step => Assert.Equal(1 / 60f, step.Key, 0.0001f));
         }
 
         [Theory]

@@ -46,7 +46,7 @@ namespace SwordFish.GameState
 		{
 			if (_elapsedTime >= _duration)
 			{
-				ProcessTick(_duration, 1.0f);
+				ProcessTick(dt, 1.0f);
 				return false;
 			}
 			else
