@@ -74,16 +74,15 @@ namespace SwordFish.Tests
         }
 
         [Fact]
-        public void AnEffectPlaysAgainOnlyAfterItsGapUnlessPlayedImmediately()
+        public void AnEffectPlaysAtOnceThenAgainOnlyAfterItsGapUnlessPlayedImmediately()
         {
             _fixture.Run(() =>
             {
-                // Ticked by hand, one game dt (1/60 s) an update, against a gap of 0.03 s.
+                // Ticked by hand, one game dt (1/60 s) an update, against a gap of 0.03 s; the
+                // first play comes in the first update.
                 SoundManagerComponent sounds = new SoundManagerComponent(_fixture.Game);
                 sounds.RegisterSFX("step", new Sfx("StepCue", "Effects", 0.03f));
                 GameTime time = new GameTime();
-                sounds.Update(time);
-                sounds.Update(time);
 
                 int requests = Requests.Count;
                 List<bool> played = new List<bool>();

@@ -31,8 +31,6 @@ public class Sfx
 
 	public virtual void Play(float totalElapsedTime)
 	{
-		// _timeOfPrevPlay starts at 0, so with a positive minimum gap the first play is blocked
-		// until the clock reaches that gap.
 		if ((totalElapsedTime - _timeOfPrevPlay) >= _minTimeBetweenPlaying) {
 			// if paused, stop immediately
 			if ((_cue != null)	&& (_cue.IsPaused)) {
@@ -84,7 +82,7 @@ public class Sfx
 	protected string _sfxName;
 	protected string _categoryName;
 	protected float _minTimeBetweenPlaying;
-	protected float _timeOfPrevPlay = 0.0f;
+	protected float _timeOfPrevPlay = float.NegativeInfinity;
 	protected Cue _cue = null;
 
 	#endregion
