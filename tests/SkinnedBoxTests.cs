@@ -56,15 +56,16 @@ namespace SwordFish.Tests
         }
 
         /// <summary>
-        /// The colour each pixel of the 40 x 30 box should have, with the given centre.
+        /// The colour each pixel of a w x h box (40 x 30 as the file makes it) should have, with
+        /// the given centre.
         /// </summary>
-        private static Color[] Expected(Color center)
+        private static Color[] Expected(Color center, int w = 40, int h = 30)
         {
-            return Enumerable.Range(0, 40 * 30).Select(i =>
+            return Enumerable.Range(0, w * h).Select(i =>
             {
-                int x = i % 40, y = i / 40;
-                int column = x < 4 ? 0 : x >= 35 ? 2 : 1;
-                int row = y < 3 ? 0 : y >= 28 ? 2 : 1;
+                int x = i % w, y = i / w;
+                int column = x < 4 ? 0 : x >= w - 5 ? 2 : 1;
+                int row = y < 3 ? 0 : y >= h - 2 ? 2 : 1;
                 return row == 1 && column == 1 ? center : Colours[row, column];
             }).ToArray();
         }
@@ -83,7 +84,7 @@ namespace SwordFish.Tests
         }
 
         [Fact]
-        public void ChangingAPieceComposesTheBoxAgain()
+        public void ChangingAPieceOrTheSizeComposesTheBoxAgain()
         {
             string xml = Box();
             string green = _fixture.Run(() => ShownScene.Png(Color.Green, 1, 1));
@@ -100,6 +101,10 @@ namespace SwordFish.Tests
                 _fixture.Frames(1);
 
                 Assert.Equal(Expected(Color.Green), _fixture.Run(() => ShownScene.Pixels(scene.Texture("Box"))));
+
+                _fixture.Run(() => ((SkinnedBoxMaterial)scene.Sprite("Box").Material).Size = new Vector2(24, 12));
+                _fixture.Frames(1);
+                Assert.Equal(Expected(Color.Green, 24, 12), _fixture.Run(() => ShownScene.Pixels(scene.Texture("Box"))));
             }
             finally
             {

@@ -40,11 +40,7 @@ namespace SwordFish.Graphics
     /// Size of the gump.
     /// </summary>
     protected Vector2 _size;
-    /// <summary>
-    /// Changing Size does not set _invalidated, so a new size shows only after a texture change or
-    /// device reset.
-    /// </summary>
-    public Vector2 Size { get { return _size; } set { _size = value; } }
+    public Vector2 Size { get { return _size; } set { if (_size != value) _invalidated = true; _size = value; } }
 
     /// <summary>
     /// Textures of the edges and the center.
