@@ -113,6 +113,17 @@ namespace SwordFish.Tests
                 try
                 {
                     RealInput.Key(_fixture, Keys.Enter, true);
+                    // Enter seen while the Guide shows a box is left for when the box has gone.
+                    _fixture.Run(() =>
+                    {
+                        Guide.BeginShowMessageBox("t3", "", new[] { "OK" }, 0, MessageBoxIcon.Warning, null, null);
+                        TorqueObjectDatabase.Instance.FindObject<T2DSceneObject>("t3Start").Components
+                            .FindComponent<ActiveGamepadDetector>().ProcessTick(null, 1f / 60);
+                        Assert.True(Guide.IsVisible);
+                    });
+                    Assert.Equal(0, starts);
+                    while (Guide.IsVisible)
+                        System.Threading.Thread.Sleep(5);
                     session.FramesUntil(() => starts > 0);
                     _fixture.Frames(3);
                 }

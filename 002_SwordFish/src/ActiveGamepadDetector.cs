@@ -67,7 +67,8 @@ namespace SwordFish
             if (!_enabled)
                 return;
 
-            if (_gamepadDetected)
+            // While the Guide shows, input is left for it and looked for again once it has gone.
+            if (_gamepadDetected || Guide.IsVisible)
                 return;
 
             // look for gamepad 
