@@ -25,8 +25,8 @@ namespace SwordFish.GUI
 
         /// <summary>
         /// Background setters only forward to a material once registration has created them; before
-        /// that the value is stored and applied in _OnRegister. A non-null value must be a
-        /// SimpleMaterial.
+        /// that the value is stored and applied in _OnRegister. Either way a texture not loaded yet
+        /// is preloaded first. A non-null value must be a SimpleMaterial.
         /// </summary>
         public RenderMaterial FocusedBackground
         {
@@ -36,6 +36,8 @@ namespace SwordFish.GUI
                 _focusedTextureSource = value;
                 if (FocusedMaterial != null)
                 {
+                    if ((_focusedTextureSource as SimpleMaterial).Texture.IsNull)
+                        MaterialManager.PreloadMaterial(null, _focusedTextureSource);
                     FocusedMaterial.BackgroundTexture = (_focusedTextureSource as SimpleMaterial).Texture.Instance as Texture2D;
                 }
             }
@@ -48,6 +50,8 @@ namespace SwordFish.GUI
                 _unfocusedTextureSource = value;
                 if (UnfocusedMaterial != null)
                 {
+                    if ((_unfocusedTextureSource as SimpleMaterial).Texture.IsNull)
+                        MaterialManager.PreloadMaterial(null, _unfocusedTextureSource);
                     UnfocusedMaterial.BackgroundTexture = (_unfocusedTextureSource as SimpleMaterial).Texture.Instance as Texture2D;
                 }
             }
@@ -60,6 +64,8 @@ namespace SwordFish.GUI
                 _disabledTextureSource = value;
                 if (DisabledMaterial != null)
                 {
+                    if ((_disabledTextureSource as SimpleMaterial).Texture.IsNull)
+                        MaterialManager.PreloadMaterial(null, _disabledTextureSource);
                     DisabledMaterial.BackgroundTexture = (_disabledTextureSource as SimpleMaterial).Texture.Instance as Texture2D;
                 }
             }
