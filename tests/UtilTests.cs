@@ -158,6 +158,7 @@ namespace SwordFish.Tests
             File.WriteAllText(file, "<Scene>" +
                 "<T2DSceneObject name='t3Node'><Components><Marker/></Components></T2DSceneObject>" +
                 "<T2DSceneObject name='t3Temp'><Components><DeleteAfterSceneInit/></Components></T2DSceneObject>" +
+                "<T2DSceneGraph name='t3NotASceneObject'><Components><DeleteAfterSceneInit/></Components></T2DSceneGraph>" +
                 "</Scene>");
             try
             {

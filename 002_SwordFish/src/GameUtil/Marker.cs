@@ -46,13 +46,12 @@ namespace SwordFish.GameUtil
 
             T2DSceneObject tso;
             tso = owner as T2DSceneObject;
+            // Only a scene object owner is hidden and deleted.
             if(tso != null)
             {
                 tso.Visible = false;
+                _objectsToDelete.Add(tso);
             }
-            // A null is added when the owner is not a scene object, and DeleteAllTempObjects would
-            // then throw on it.
-            _objectsToDelete.Add(tso);
 
             return true;
         }
