@@ -210,6 +210,34 @@ namespace SwordFish.Tests
             }
         }
 
+        [Fact]
+        public void AResetToAnotherResolutionMapsThePointerByTheNewSize()
+        {
+            GraphicsDeviceManager graphics = (GraphicsDeviceManager)_fixture.Game.Services.GetService(typeof(IGraphicsDeviceManager));
+            Action<int, int> resize = (width, height) => _fixture.Run(() =>
+            {
+                graphics.PreferredBackBufferWidth = width;
+                graphics.PreferredBackBufferHeight = height;
+                graphics.ApplyChanges();
+            });
+            using (new GuiState(_fixture, ""))
+            {
+                RealInput.MoveTo(_fixture, 300, 170);
+                Assert.Equal(new Vector2(-30, -25), _fixture.Run(() => SwordFishGame.Mouse.CurrentPos));
+                try
+                {
+                    // Half the size each way: the camera's 400x240 now spans 400x240 pixels.
+                    resize(400, 240);
+                    RealInput.MoveTo(_fixture, 300, 170);
+                    Assert.Equal(new Vector2(120, 60), _fixture.Run(() => SwordFishGame.Mouse.CurrentPos));
+                }
+                finally
+                {
+                    resize(800, 480);
+                }
+            }
+        }
+
         [Theory]
         [InlineData("<Enabled>0</Enabled>")]
         [InlineData("<Mousable>0</Mousable>")]

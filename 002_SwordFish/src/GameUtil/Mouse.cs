@@ -117,6 +117,8 @@ namespace SwordFish.GameUtil
             _virtualDisplayHeight = GFXDevice.Instance.CurrentVideoMode.VirtualHeight;
             _virtualDisplayWidthHalf = _virtualDisplayWidth * 0.5f;
             _virtualDisplayHeightHalf = _virtualDisplayHeight * 0.5f;
+            // The window-to-scene ratio depends on that size, so it is worked out again.
+            CameraInfoInvalid = true;
         }
 
         public bool ButtonIsPressed(EnumMouseButton button)
