@@ -223,7 +223,7 @@ namespace SwordFish.GameUtil
                 // show the gamer signin
                 try { Guide.ShowSignIn(1, false); }
                 catch { }
-                if (Guide.IsVisible)
+                while (Guide.IsVisible)
                     yield return null;
 
                 // try to get the logon now
