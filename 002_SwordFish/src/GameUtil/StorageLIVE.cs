@@ -372,11 +372,12 @@ namespace SwordFish.GameUtil {
                 }
             }
             finally {
-                if (container != null) {
-                    container.Dispose();
-                }
+                // The written stream is closed before the container is disposed and so committed.
                 if (stream != null) {
                     stream.Close();
+                }
+                if (container != null) {
+                    container.Dispose();
                 }
             }
         }
