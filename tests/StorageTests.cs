@@ -75,16 +75,19 @@ namespace SwordFish.Tests
             }
         }
 
-        [Fact]
-        public void WarnGoesOnWithoutADeviceWhenNoneCanBeSelected()
+        [Theory]
+        [InlineData(StorageLIVE.EnumDeviceNotSelectedAction.None)]
+        [InlineData(StorageLIVE.EnumDeviceNotSelectedAction.Warn)]
+        public void NoneAndWarnGoOnWithoutADeviceWhenNoneCanBeSelected(StorageLIVE.EnumDeviceNotSelectedAction action)
         {
             using (LiveSession session = new LiveSession(_fixture, "Ann", true))
             {
                 // A file where the device's folder should be: the selector finds no device.
                 File.WriteAllText(session.Root, "");
-                _fixture.Run(() => session.Storage.DeviceNotSelectedAction = StorageLIVE.EnumDeviceNotSelectedAction.Warn);
+                _fixture.Run(() => session.Storage.DeviceNotSelectedAction = action);
                 SignIn(session);
-                Assert.Null(_startedUnpaused);
+                // None goes on at once; Warn shows its box first.
+                Assert.Equal(action == StorageLIVE.EnumDeviceNotSelectedAction.None, _startedUnpaused != null);
                 session.FramesUntil(() => _startedUnpaused != null);
                 Assert.True(_startedUnpaused);
                 _fixture.Run(() =>

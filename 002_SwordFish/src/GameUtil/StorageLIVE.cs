@@ -79,7 +79,7 @@ namespace SwordFish.GameUtil {
         public delegate void DeviceNotSelectedHandler();
         /// <summary>
         /// These are public fields the owner can replace. A null handler makes that outcome do
-        /// nothing, and OnActionNone starts as null.
+        /// nothing, and OnActionNone starts as null; None goes on without a device either way.
         /// </summary>
         public DeviceNotSelectedHandler OnActionNone, OnActionWarn, OnActionPrompt, OnActionForce;
 
@@ -498,6 +498,8 @@ namespace SwordFish.GameUtil {
                     if (OnActionNone != null) {
                         OnActionNone();
                     }
+                    // Nothing is shown: the game goes on without a device.
+                    FinishedDeviceSelection();
                     break;
                 case EnumDeviceNotSelectedAction.Warn:
                     if (OnActionWarn != null) {
