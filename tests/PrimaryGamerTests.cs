@@ -139,8 +139,10 @@ namespace SwordFish.Tests
             }
         }
 
-        [Fact]
-        public void WarnLetsPlayGoOnAsAGuestWhenNobodySignsIn()
+        [Theory]
+        [InlineData(PrimaryGamerLIVE.EnumGamerNotSignedInAction.None)]
+        [InlineData(PrimaryGamerLIVE.EnumGamerNotSignedInAction.Warn)]
+        public void NoneAndWarnLetPlayGoOnAsAGuestWhenNobodySignsIn(PrimaryGamerLIVE.EnumGamerNotSignedInAction action)
         {
             using (LiveSession session = new LiveSession(_fixture, null, false))
             {
@@ -148,7 +150,7 @@ namespace SwordFish.Tests
                 bool pausedAtStart = true;
                 _fixture.Run(() =>
                 {
-                    session.Gamer.GamerNotSignedInAction = PrimaryGamerLIVE.EnumGamerNotSignedInAction.Warn;
+                    session.Gamer.GamerNotSignedInAction = action;
                     session.Gamer.SetGamepad(PlayerIndex.Two, index =>
                     {
                         started = index;

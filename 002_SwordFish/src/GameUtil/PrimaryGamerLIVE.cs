@@ -241,8 +241,7 @@ namespace SwordFish.GameUtil
             else
             {
                 // A cancelled sign-in ends here, as does one where ShowSignIn threw. The game
-                // stays paused until the chosen action calls FinishedGamerSignIn, or indefinitely
-                // for None.
+                // stays paused until the chosen action calls FinishedGamerSignIn.
                 OnGamerNotSignedIn();
             }
         }
@@ -339,6 +338,8 @@ namespace SwordFish.GameUtil
                 case EnumGamerNotSignedInAction.None:
                     if( OnActionNone != null )
                         OnActionNone();
+                    // Nothing is shown: play goes on without a gamer.
+                    FinishedGamerSignIn();
                     break;
                 case EnumGamerNotSignedInAction.Warn:
                     if (OnActionWarn != null)
