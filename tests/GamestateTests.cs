@@ -196,7 +196,12 @@ namespace SwordFish.Tests
         public void RequestsThatCannotApplyLeaveTheStack()
         {
             RecordingState a = State("A", false);
-            _fixture.Run(() => _manager.Load("A", null));
+            _fixture.Run(() =>
+            {
+                _manager.Load("A", null);
+                // The stack stays empty until A's transition ends.
+                _manager.UnloadTopmostOverlay(null);
+            });
             _fixture.Frames(1);
             _fixture.Run(() =>
             {

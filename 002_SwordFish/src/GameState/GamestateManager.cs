@@ -436,9 +436,10 @@ namespace SwordFish.GameState
     public virtual void UnloadTopmostOverlay(GamestateParams param)
     {
       // we require at least one gamestate to remain loaded
-      if (_activeGamestates.Count == 1)
+      if (_activeGamestates.Count <= 1)
       {
-        // Load then swaps the top for the state below it, leaving that state on top twice.
+        // With one state, or none while a Load or ClearAndLoad is still transitioning, there is
+        // no state below the top to go back to.
         return;
       }
 
