@@ -248,9 +248,9 @@ namespace SwordFish.Tests
         }
 
         [Fact]
-        public void ACallbackMayAddTasksWhileItsListUpdates()
+        public void ACallbackMayAddTasksOrRemoveItsListWhileItsListUpdates()
         {
-            Probe first = new Probe(), next = new Probe();
+            Probe first = new Probe(), next = new Probe(), last = new Probe();
             _fixture.Run(() =>
             {
                 Tasks.NewTaskList(List, false);
@@ -264,6 +264,11 @@ namespace SwordFish.Tests
                     Assert.Equal(0, next.Steps);
                     Tasks.ExplicitUpdate(List);
                     Assert.Equal(1, next.Steps);
+
+                    Tasks.AddTask(last.Run(1), "last", List, r => Tasks.RemoveTaskList(List), null, false);
+                    Tasks.ExplicitUpdate(List);
+                    Assert.True(next.Disposed);
+                    Assert.False(Tasks.RemoveTaskList(List));
                 });
             }
             finally

@@ -230,9 +230,9 @@ namespace SwordFish.GameUtil
 					List<AsyncTaskManager.AsyncTaskInfo> taskInfoToDispose = null;
 
 					// A task flagged during this pass is disposed only on the next update, and a
-					// callback that adds tasks puts them in the pending list, not in the list
-					// being walked.
-					foreach (AsyncTaskInfo ti in _tasks)
+					// callback that adds tasks puts them in the pending list. The pass walks a copy,
+					// since a callback that kills this list's tasks at once changes the list.
+					foreach (AsyncTaskInfo ti in _tasks.ToArray())
 					{
 						// We will remove them later
 						if (ti.MarkForDisposal)
