@@ -385,7 +385,7 @@ namespace SwordFish.GameUtil
         /// </summary>
         protected IEnumerator<AsyncTaskStatus> AsyncTask_DoActionWarn(string title, string message)
         {
-            if (Guide.IsVisible)
+            while (Guide.IsVisible)
                 yield return null;
             try
             {
@@ -399,7 +399,7 @@ namespace SwordFish.GameUtil
         }
         protected IEnumerator<AsyncTaskStatus> AsyncTask_DoActionPrompt(string title, string message)
         {
-            if (Guide.IsVisible)
+            while (Guide.IsVisible)
                 yield return null;
             try
             {
