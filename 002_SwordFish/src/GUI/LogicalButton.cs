@@ -341,6 +341,9 @@ namespace SwordFish.GUI
         /// </summary>
         public bool RemoveGamepadStickSector(PlayerIndex gamepadIndex, float startAngle)
         {
+            // The sector stored a negative start angle plus 360.
+            if (startAngle < 0)
+                startAngle += 360.0f;
             for (int i = 0; i < _buttons.Count; ++i)
             {
                 InputButtonGamepadStickSector button = (_buttons[i] as InputButtonGamepadStickSector);
