@@ -65,7 +65,7 @@ namespace SwordFish.GameState
 
     public override void OnCompletedFromBackground()
     {
-      base.OnCompletedToBackground();
+      base.OnCompletedFromBackground();
       _material.DesaturationAmount = 0.0f;
     }
 
