@@ -67,10 +67,8 @@ public class Sfx
 
 	public virtual void Stop()
 	{
-		if ((_cue != null) && (_cue.IsPlaying)) {
+		if ((_cue != null) && (_cue.IsPlaying || _cue.IsPaused)) {
 			_cue.Stop(AudioStopOptions.Immediate);
-			// Only a playing cue is cleared here; a paused cue stays referenced and can still be
-			// resumed.
 			_cue = null;
 		}
 	}
