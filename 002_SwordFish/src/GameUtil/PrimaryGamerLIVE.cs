@@ -433,6 +433,7 @@ namespace SwordFish.GameUtil
             else
             {
                 // Lifts the pause and clears the start callback before exiting.
+                _onStartButtonPressed = null;
                 FinishedGamerSignIn();
                 SwordFishGame.Instance.Exit();
             }
