@@ -122,8 +122,6 @@ namespace SwordFish.Tests
                         Assert.True(Guide.IsVisible);
                     });
                     Assert.Equal(0, starts);
-                    while (Guide.IsVisible)
-                        System.Threading.Thread.Sleep(5);
                     session.FramesUntil(() => starts > 0);
                     _fixture.Frames(3);
                 }
