@@ -184,17 +184,17 @@ namespace SwordFish.Text
         {
             base.CopyTo(obj);
             // obj is cast with as, so it must be a TextComponent.
-            TextComponent cameraZoomComponent = obj as TextComponent;
-            cameraZoomComponent.TextValue = TextValue;
-            cameraZoomComponent.SpriteFontName = SpriteFontName;
-            cameraZoomComponent.FontHeight = FontHeight;
-            cameraZoomComponent.LineSpacingAdjustment = LineSpacingAdjustment;
-            cameraZoomComponent.Wrap = Wrap;
-            cameraZoomComponent.ColourRGBA = ColourRGBA;
-            cameraZoomComponent.HorizontalAlign = HorizontalAlign;
-            cameraZoomComponent.VerticalAlign = VerticalAlign;
-            cameraZoomComponent.WidthMode = WidthMode;
-            cameraZoomComponent.HeightMode = HeightMode;
+            TextComponent textComponent = obj as TextComponent;
+            textComponent.TextValue = TextValue;
+            textComponent.SpriteFontName = SpriteFontName;
+            textComponent.FontHeight = FontHeight;
+            textComponent.LineSpacingAdjustment = LineSpacingAdjustment;
+            textComponent.Wrap = Wrap;
+            textComponent.ColourRGBA = ColourRGBA;
+            textComponent.HorizontalAlign = HorizontalAlign;
+            textComponent.VerticalAlign = VerticalAlign;
+            textComponent.WidthMode = WidthMode;
+            textComponent.HeightMode = HeightMode;
         }
 
         #endregion
