@@ -397,9 +397,9 @@ namespace SwordFish.Text
          if (totalHeight < 1)
             totalHeight = 1;
 
-         RenderTarget2D cobTexture = new RenderTarget2D(SwordFishGame.Instance.GraphicsDevice, (int)largestWidth, (int)totalHeight, false, SurfaceFormat, DepthFormat.None);
+         RenderTarget2D combinedTexture = new RenderTarget2D(SwordFishGame.Instance.GraphicsDevice, (int)largestWidth, (int)totalHeight, false, SurfaceFormat, DepthFormat.None);
 
-         TorqueEngineComponent.Instance.Game.GraphicsDevice.SetRenderTarget(cobTexture);
+         TorqueEngineComponent.Instance.Game.GraphicsDevice.SetRenderTarget(combinedTexture);
          TorqueEngineComponent.Instance.Game.GraphicsDevice.Clear(ClearOptions.Target, Color.Transparent, 0, 0);
 
          SwordFishGame.SpriteBatch.Begin();
@@ -432,7 +432,7 @@ namespace SwordFish.Text
 
          TorqueEngineComponent.Instance.Game.GraphicsDevice.SetRenderTarget(null);
 
-         return cobTexture;
+         return combinedTexture;
       }
 
       /// <summary>
