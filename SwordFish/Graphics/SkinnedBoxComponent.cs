@@ -165,16 +165,16 @@ namespace SwordFish.Graphics
         public override void CopyTo(TorqueComponent obj)
         {
             base.CopyTo(obj);
-            var scooter = obj as SkinnedBoxComponent;
-            scooter.TopTexture = TopTexture;
-            scooter.BottomTexture = BottomTexture;
-            scooter.LeftTexture = LeftTexture;
-            scooter.RightTexture = RightTexture;
-            scooter.CenterTexture = CenterTexture;
-            scooter.TopLeftTexture = TopLeftTexture;
-            scooter.TopRightTexture = TopRightTexture;
-            scooter.BottomLeftTexture = BottomLeftTexture;
-            scooter.BottomRightTexture = BottomRightTexture;
+            var skinnedBoxComponent = obj as SkinnedBoxComponent;
+            skinnedBoxComponent.TopTexture = TopTexture;
+            skinnedBoxComponent.BottomTexture = BottomTexture;
+            skinnedBoxComponent.LeftTexture = LeftTexture;
+            skinnedBoxComponent.RightTexture = RightTexture;
+            skinnedBoxComponent.CenterTexture = CenterTexture;
+            skinnedBoxComponent.TopLeftTexture = TopLeftTexture;
+            skinnedBoxComponent.TopRightTexture = TopRightTexture;
+            skinnedBoxComponent.BottomLeftTexture = BottomLeftTexture;
+            skinnedBoxComponent.BottomRightTexture = BottomRightTexture;
         }
 
         protected override bool _OnRegister(TorqueObject owner)
