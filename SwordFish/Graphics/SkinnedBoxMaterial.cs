@@ -93,8 +93,7 @@ namespace SwordFish.Graphics
 
     public override void  Dispose()
     {
-      Resource<Texture> tex = Texture;
-      if (!tex.IsNull)
+      if (!Texture.IsNull)
         Texture.Instance.Dispose();
 
       if (_renderTarget != null)
