@@ -314,9 +314,9 @@ namespace SwordFish.GameState
                 }
 
                 List<object> objects = sceneData.Objects;
-                for (int i = objects.Count, j = 0; j < i; j++)
+                for (int count = objects.Count, i = 0; i < count; i++)
                 {
-                    T2DSceneObject sceneObj = objects[j] as T2DSceneObject;
+                    T2DSceneObject sceneObj = objects[i] as T2DSceneObject;
 
                     if (sceneObj != null)
                     {
