@@ -223,8 +223,7 @@ public class Transitioner
 
 	protected virtual TransitionInfo GetTransitionInfo()
 	{
-		TransitionInfo info = null;
-		info = SwordFish.GameUtil.SwordFishGame.GamestateManager.GetTransitionInfoFor(_gamestateOn, _gamestatesOff);
+		TransitionInfo info = SwordFish.GameUtil.SwordFishGame.GamestateManager.GetTransitionInfoFor(_gamestateOn, _gamestatesOff);
 		if (info == null) {
 			// Falls back to the pairing with only the first off-state; a null second argument is
 			// passed when there are no off-states.
