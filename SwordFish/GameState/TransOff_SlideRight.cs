@@ -48,7 +48,7 @@ namespace SwordFish.GameState
             for (int i = 0; i < cameraList.Count; i++)
             {
                 // Save the info structure.
-                _cameras[i] = new CameraSlideTransitionInfo();;
+                _cameras[i] = new CameraSlideTransitionInfo();
                 _cameras[i].Camera = cameraList[i];
                 // The current position is the start; with StartPos.X = 400 and Extent.X = 800 the
                 // target X is -400.

@@ -45,7 +45,7 @@ namespace SwordFish.GameState
             for (int i = 0; i < cameraList.Count; i++)
             {
                 // Save the info structure.
-                _cameras[i] = new CameraSlideTransitionInfo(); ;
+                _cameras[i] = new CameraSlideTransitionInfo();
                 // The info object is a class, so later writes through transInfo update this stored
                 // entry.
                 _cameras[i].Camera = cameraList[i];
