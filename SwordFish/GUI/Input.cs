@@ -25,7 +25,7 @@ namespace SwordFish.GUI
         #endregion
         //////////////////////////////////////
 
-        private LogicalButton[] _buttons = new LogicalButton[32];
+        private LogicalButton[] _buttons = new LogicalButton[SFGUI.MAX_LOGICAL_BUTTONS];
 
         private float _delayTimeOut = DEFAULT_DELAY_TIMEOUT;
 
@@ -39,7 +39,7 @@ namespace SwordFish.GUI
             set
             {
                 _delayTimeOut = value;
-                for (int i = 0; i < 32; ++i)
+                for (int i = 0; i < SFGUI.MAX_LOGICAL_BUTTONS; ++i)
                 {
                     if (_buttons[i] != null)
                     {
@@ -57,7 +57,7 @@ namespace SwordFish.GUI
             set
             {
                 _repeatTimeOut = value;
-                for (int i = 0; i < 32; ++i)
+                for (int i = 0; i < SFGUI.MAX_LOGICAL_BUTTONS; ++i)
                 {
                     if (_buttons[i] != null)
                     {
@@ -99,7 +99,7 @@ namespace SwordFish.GUI
 
         public void Tick(float dt)
         {
-            for (int i = 0; i < 32; ++i)
+            for (int i = 0; i < SFGUI.MAX_LOGICAL_BUTTONS; ++i)
             {
                 if (_buttons[i] != null)
                 {
@@ -164,7 +164,7 @@ namespace SwordFish.GUI
             _gamepadIndex = gamepadIndex;
 
             // Set the gamepad to use for every button.
-            for (int i = 0; i < 32; ++i)
+            for (int i = 0; i < SFGUI.MAX_LOGICAL_BUTTONS; ++i)
             {
                 if (_buttons[i] != null)
                 {
@@ -271,7 +271,7 @@ namespace SwordFish.GUI
         /// </summary>
         public void RemoveAllButtons()
         {
-            for (int i = 0; i < 32; ++i)
+            for (int i = 0; i < SFGUI.MAX_LOGICAL_BUTTONS; ++i)
             {
                 if (_buttons[i] != null)
                 {
