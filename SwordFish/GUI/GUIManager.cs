@@ -134,7 +134,6 @@ namespace SwordFish.GUI
         /// <param name="guiName"></param>
         public void SetGUIDelayTimeOut(float delayTimeOut, string guiName)
         {
-            List<SFGUI> guis = _guis.Peek();
             SFGUI gui = GetGUI(guiName);
             gui.DelayTimeOut = delayTimeOut;
         }
@@ -146,7 +145,6 @@ namespace SwordFish.GUI
         /// <param name="guiName"></param>
         public void SetGUIRepeatTimeOut(float repeatTimeOut, string guiName)
         {
-            List<SFGUI> guis = _guis.Peek();
             SFGUI gui = GetGUI(guiName);
             gui.RepeatTimeOut = repeatTimeOut;
         }
@@ -162,7 +160,6 @@ namespace SwordFish.GUI
         /// </summary>
         public void AddGUIComponent(GUIComponent guiComponent)
         {
-            List<SFGUI> guis = _guis.Peek();
             SFGUI gui = GetGUI(guiComponent.GUIName);
             gui.AddGUIComponent(guiComponent);
         }
