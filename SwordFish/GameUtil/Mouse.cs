@@ -104,7 +104,7 @@ namespace SwordFish.GameUtil
 
             // Seeds the previous button states so a button already held at startup does not report
             // a press on the first update.
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < NUM_BUTTONS; i++)
                 _prevButtonPressedState[i] = ButtonIsPressed(mouseState, (EnumMouseButton)i);
 
             base.Initialize();
