@@ -58,7 +58,7 @@ namespace SwordFish.GameUtil
                 }
             } else {
                 // Atan of x/y gives values in (-90, 90). The shifts below map this into [0, 360).
-                retVal = MathHelper.ToDegrees((float)Math.Atan((float)(x / y)));
+                retVal = MathHelper.ToDegrees((float)Math.Atan(x / y));
 
                 // Shift the result into the right quadrant
                 if (y < 0f) {
