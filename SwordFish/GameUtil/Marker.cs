@@ -62,8 +62,8 @@ namespace SwordFish.GameUtil
         /// </summary>
         public static void DeleteAllTempObjects()
         {
-            int num = _objectsToDelete.Count;
-            for(int i = 0; i < num; i++)
+            int count = _objectsToDelete.Count;
+            for(int i = 0; i < count; i++)
             {
                 _objectsToDelete[i].MarkForDelete = true;
             }
