@@ -193,10 +193,9 @@ namespace SwordFish.GameUtil
             if( _gamepadValid )
             {
                 // make certain gamepad is still connected, otherwise go in to paused state
-                GamePadState g = GamePad.GetState(_gamepadIndex);
                 // The reconnect task clears _gamepadValid, which stops this check until the pad
                 // returns.
-                if (!g.IsConnected)
+                if (!GamePad.GetState(_gamepadIndex).IsConnected)
                 {
                     SwordFishGame.AsyncTasks.AddTask(AsyncTask_WaitForGamepadReconnect(), null, null, true);
                 }
