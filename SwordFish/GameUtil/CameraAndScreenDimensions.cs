@@ -31,8 +31,8 @@ namespace SwordFish.GameUtil
 
         private static void UpdateRatios()
         {
-            float backbufferWidth = GFXDevice.Instance.CurrentVideoMode.VirtualWidth;
-            float backbufferHeight = GFXDevice.Instance.CurrentVideoMode.VirtualHeight;
+            float virtualWidth = GFXDevice.Instance.CurrentVideoMode.VirtualWidth;
+            float virtualHeight = GFXDevice.Instance.CurrentVideoMode.VirtualHeight;
             Vector2 sceneMin = _camera.SceneMin;
             Vector2 sceneMax = _camera.SceneMax;
 
@@ -49,13 +49,13 @@ namespace SwordFish.GameUtil
                 float stdBackbufferHeight = GFXDevice.Instance.CurrentVideoMode.VirtualWidth / stdBackbufferRatio;
 
                 // Calc ratios
-                _windowToSceneRatio = new Vector2(sceneWidth / backbufferWidth, sceneHeight / stdBackbufferHeight);
+                _windowToSceneRatio = new Vector2(sceneWidth / virtualWidth, sceneHeight / stdBackbufferHeight);
                 
             }
             else
             {
                 // Calc ratios
-                _windowToSceneRatio = new Vector2(sceneWidth / backbufferWidth, sceneHeight / backbufferHeight);
+                _windowToSceneRatio = new Vector2(sceneWidth / virtualWidth, sceneHeight / virtualHeight);
             }
 
             // Compute the texture-to-scene ratio; this is used for content loading, so size
