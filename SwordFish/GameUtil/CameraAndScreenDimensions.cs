@@ -107,7 +107,7 @@ namespace SwordFish.GameUtil
             return windowVector * _windowToSceneRatio;
         }
 
-        public static Vector2 TextureToScene(Vector2 windowVector)
+        public static Vector2 TextureToScene(Vector2 textureVector)
         {
             // See if the _camera ptr is NULL
             if (_camera == null)
@@ -116,7 +116,7 @@ namespace SwordFish.GameUtil
             }
 
             // Find corresponding scene location
-            return windowVector * _textureToSceneRatio;
+            return textureVector * _textureToSceneRatio;
         }
     }
 }
