@@ -1,5 +1,3 @@
-using Microsoft.Xna.Framework;
-
 namespace SwordFish.GameState {
     /// <summary>
     /// A <see cref="TransitionData"/> subclass creates a <see cref="TransOff_SlideUp"/> instance.
